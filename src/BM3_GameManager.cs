@@ -454,6 +454,13 @@ public class BM3_GameManager : MonoBehaviour
 		LevelRoot.Instance.BroadcastMessage("PrepareNewShot");			
 	}
 		
+	// Sent before a level load: the managers leave the old level's Root and survive the load.
+	void OnLoadNewLevel()
+	{
+		transform.parent = null;
+		DontDestroyOnLoad(gameObject);
+	}
+		
 	void OnLevelStarted_Managers(BM3_Interface.StartLevelMessage message)
 	{		
 		LevelRoot.Instance.Initialize();

@@ -630,7 +630,6 @@ public class BM3_Interface : FiniteStateMachine
 		gameManager.Score = playerData.GetTotalScore();
 		
 		// Lang flag
-		langSelType = LangSelectorType.mono;
 		
 		mcOffgame.visible = false;
 		

@@ -362,7 +362,7 @@ public class BM3_SoundsManager : MonoBehaviour
 
 	void Update()
 	{
-		if(gameManager.GameState == BM3_GameManager.GameplayState.Pause)
+		if(TimeManager.Instance.MasterSource.IsPaused)
 			return;
 
         float dTime =  TimeManager.Instance.MasterSource.TotalTime;

@@ -14,6 +14,11 @@ public class CheatsManager : MonoBehaviour
 	#endregion
 	
 	#region unity
+	void Update()
+	{
+		HandleCheats();
+	}
+	
 	/// <summary>
 	/// Testing keys: 1 slows time to 5 percent, 2 restores it, 3 and 4 lock and unlock the camera,
 	/// 5 resets, 6 to 8 force reward pages, A and S switch language.

@@ -1,0 +1,44 @@
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// Starts the program as the example does, with its own progress file, and keeps what it prints.
+/// </summary>
+public abstract class Harness
+{
+	protected List<string> printed = new List<string>();
+
+	protected Harness()
+	{
+		string prefs = Path.Combine(Path.GetTempPath(), "tests-" + GetType().Name + ".prefs");
+		File.Delete(prefs);
+		System.Environment.SetEnvironmentVariable("PREFS_FILE", prefs);
+		Program.Boot();
+		Engine.Print = printed.Add;
+	}
+
+	protected void Run(params string[] commands)
+	{
+		foreach(string command in commands)
+			Program.Execute(command);
+	}
+
+	protected string Screen
+	{
+		get { return Program.ScreenText(); }
+	}
+
+	protected bool Printed(string text)
+	{
+		return printed.Exists(line => line.Contains(text));
+	}
+
+	protected static T Find<T>(string name) where T : Component
+	{
+		return GameObject.Find(name).GetComponent<T>();
+	}
+}
