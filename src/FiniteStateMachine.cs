@@ -22,7 +22,6 @@ public class FiniteStateMachine : MonoBehaviour
 	public string[] stateNames;
 
 	protected FSMObject fsmObject;
-	private bool namedStatesAdded = false;
 
 	public int State
 	{
@@ -38,27 +37,8 @@ public class FiniteStateMachine : MonoBehaviour
 	protected void Awake()
 	{
 		fsmObject = new FSMObject();
-		AddNamedStates();
-	}
-
-	protected void Start()
-	{
-		// The names may be set after Awake, by whoever adds the component.
-		AddNamedStates();
-		State = startState;
-	}
-
-	protected void Update()
-	{
-		fsmObject.Update();
-	}
-
-	private void AddNamedStates()
-	{
-		if(namedStatesAdded || stateNames == null)
+		if(stateNames == null)
 			return;
-		namedStatesAdded = true;
-		
 		for(int i = 0; i < stateNames.Length; i++)
 		{
 			string name = stateNames[i];
@@ -67,5 +47,15 @@ public class FiniteStateMachine : MonoBehaviour
 				delegate(FSMObject self, float time) { SendMessage("On" + name + "Exec", time); },
 				delegate(FSMObject self, float time) { SendMessage("On" + name + "Exit", time); });
 		}
+	}
+
+	protected void Start()
+	{
+		State = startState;
+	}
+
+	protected void Update()
+	{
+		fsmObject.Update();
 	}
 }

@@ -17,8 +17,10 @@ public abstract class Harness
 		string prefs = Path.Combine(Path.GetTempPath(), "tests-" + GetType().Name + ".prefs");
 		File.Delete(prefs);
 		System.Environment.SetEnvironmentVariable("PREFS_FILE", prefs);
-		Program.Boot();
+		TimeManager.Instance.MasterSource.Resume();
+		UnityEngine.Random.seed = 1;
 		Engine.Print = printed.Add;
+		Program.Boot();
 	}
 
 	protected void Run(params string[] commands)
