@@ -58,13 +58,29 @@ public class TimeManager
 		public void Pause()
 		{
 			Advance();
-			paused = true;
+			if(!paused)
+			{
+				paused = true;
+				Notify("OnPause");
+			}
 		}
 
 		public void Resume()
 		{
 			Advance();
-			paused = false;
+			if(paused)
+			{
+				paused = false;
+				Notify("OnResume");
+			}
+		}
+
+		// The managers (the interface among them) hear when the game pauses and resumes.
+		private void Notify(string message)
+		{
+			GameObject managers = GameObject.FindGameObjectWithTag("GameManagers");
+			if(managers != null)
+				managers.BroadcastMessage(message, SendMessageOptions.DontRequireReceiver);
 		}
 
 		private void Advance()
