@@ -17,6 +17,7 @@ public static class Program
 		Screen.width = 800;
 		Screen.height = 600;
 		PlayerPrefs.Path = Environment.GetEnvironmentVariable("PREFS_FILE") ?? "player.prefs";
+		Application.absoluteURL = Environment.GetEnvironmentVariable("PAGE_URL") ?? "";
 		foreach(string level in BM3_Interface.LevelNames)
 		{
 			string name = level;

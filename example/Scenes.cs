@@ -143,6 +143,9 @@ public static class Scenes
 		AddTarget("target_1", new Vector3(0.0f, 1.6f, 15.0f));
 		AddTarget("target_2", new Vector3(4.0f, 1.6f, 15.0f));
 		AddTarget("target_3", new Vector3(-4.0f, 1.6f, 15.0f));
+		// The last level's end camera (BM3_CameraStates.OnHappyCameraEnter looks it up by name).
+		if(levelName == "level_10")
+			Make("FinalCameraTransform").transform.position = new Vector3(0.0f, 3.0f, -4.0f);
 	}
 
 	/// <summary>

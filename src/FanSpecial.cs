@@ -30,7 +30,7 @@ public class FanSpecial : MonoBehaviour
 			return;
 		
 		// communicating to fan trigger that it can destroy
-		fanTrigger.BroadcastMessage("NotifyFanHit");
+		fanTrigger.BroadcastMessage("DestroyFanTrigger");
 		isHit = true;
 		
 	}

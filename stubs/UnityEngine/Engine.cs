@@ -42,6 +42,9 @@ namespace UnityEngine
 		// One frame of Time.deltaTime (one fixed step).
 		public static void Frame()
 		{
+			// Destroys asked for between frames (the host's clicks, which uniSWF dispatches in an
+			// Update) are done first, as Unity does them at the end of that frame, before physics.
+			DestroyDue();
 			Time.frameCount++;
 			Time.now += Time.deltaTime;
 			Input.BeginFrame();
@@ -70,13 +73,18 @@ namespace UnityEngine
 						c.Tick(Time.deltaTime);
 				}
 			RunRoutines(true);
+			DestroyDue();
+			Input.EndFrame();
+		}
+
+		static void DestroyDue()
+		{
 			foreach(KeyValuePair<Object, double> d in destroys.ToArray())
 				if(d.Value <= Time.now + 1e-6)
 				{
 					destroys.Remove(d);
 					DestroyNow(d.Key);
 				}
-			Input.EndFrame();
 		}
 
 		// Runs frames until that much time has passed (at least one).

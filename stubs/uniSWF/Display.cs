@@ -60,6 +60,8 @@ namespace pumpkin.display
 		public int currentFrame { get; private set; } = 1;
 		public string currentLabel { get; private set; } = "";
 		public bool isPlaying { get; private set; }
+		// The engine frame in which the clip was set playing: it shows that frame before it advances.
+		internal int playFrame = -1;
 		public bool mouseChildrenEnabled;
 
 		public MovieClip()
@@ -103,17 +105,20 @@ namespace pumpkin.display
 		{
 			GoTo(label);
 			isPlaying = true;
+			playFrame = UnityEngine.Time.frameCount;
 		}
 
 		public void gotoAndPlay(int frame)
 		{
 			GoTo(frame);
 			isPlaying = true;
+			playFrame = UnityEngine.Time.frameCount;
 		}
 
 		public void play()
 		{
 			isPlaying = true;
+			playFrame = UnityEngine.Time.frameCount;
 		}
 
 		public void stop()
@@ -205,7 +210,7 @@ namespace pumpkin.display
 			foreach (DisplayObject obj in all)
 			{
 				MovieClip mc = obj as MovieClip;
-				if (mc != null && mc.isPlaying && IsOnStage(mc))
+				if (mc != null && mc.isPlaying && mc.playFrame != UnityEngine.Time.frameCount && IsOnStage(mc))
 				{
 					mc.Advance();
 				}
@@ -214,8 +219,8 @@ namespace pumpkin.display
 
 		// The screen as text, one line per shown object, indented two spaces per depth:
 		// clip `name [label]` (`[frame N]` when no label and N != 1) with ` *` when it takes
-		// MOUSE_DOWN or CLICK; text field `name: "text"`. Hidden: invisible subtrees, empty texts,
-		// clips below the stage's own children with no label, listener or shown child.
+		// MOUSE_DOWN or CLICK; text field `name: "text"` (then ` (red)` when red). Hidden: invisible
+		// subtrees, empty texts, clips below the stage's own children with no label, listener or shown child.
 		public string Dump()
 		{
 			List<string> lines = new List<string>();
@@ -305,7 +310,7 @@ namespace pumpkin.display
 				{
 					return false;
 				}
-				lines.Add(indent + tf.name + ": \"" + tf.text + "\"");
+				lines.Add(indent + tf.name + ": \"" + tf.text + "\"" + (tf.textFormat.color.Equals(UnityEngine.Color.red) ? " (red)" : ""));
 				return true;
 			}
 			MovieClip mc = obj as MovieClip;
