@@ -140,9 +140,24 @@ public static class Scenes
 
 		Box("Terrain", null, new Vector3(0.0f, -0.5f, 0.0f), new Vector3(200.0f, 1.0f, 200.0f));
 
-		AddTarget("target_1", new Vector3(0.0f, 1.6f, 15.0f));
-		AddTarget("target_2", new Vector3(4.0f, 1.6f, 15.0f));
-		AddTarget("target_3", new Vector3(-4.0f, 1.6f, 15.0f));
+		Target first = AddTarget("target_1", new Vector3(0.0f, 1.6f, 15.0f));
+		Target second = AddTarget("target_2", new Vector3(4.0f, 1.6f, 15.0f));
+		Target third = AddTarget("target_3", new Vector3(-4.0f, 1.6f, 15.0f));
+		// level_2's targets react to a hit: target_1 breaks and shows its own camera view, target_2
+		// falls off its post, target_3 rebounds the arrow and waves its flag.
+		if(levelName == "level_2")
+		{
+			first.destroyTarget = true;
+			first.cameraTransformOnHit = Make("SecondView");
+			first.cameraTransformOnHit.transform.position = new Vector3(2.0f, 3.0f, 10.0f);
+			first.cameraTransformOnHit.transform.LookAt(first.transform.position);
+			second.detachFromParent = true;
+			third.arrowOnHit = Target.ArrowOnHit.rebounce;
+			third.animObjectOnHit = Make("Flag", third.gameObject);
+			Animation flag = third.animObjectOnHit.AddComponent<Animation>();
+			flag.playAutomatically = false;
+			AddClips(flag, 1.0f, "wave");
+		}
 		// The last level's end camera (BM3_CameraStates.OnHappyCameraEnter looks it up by name).
 		if(levelName == "level_10")
 			Make("FinalCameraTransform").transform.position = new Vector3(0.0f, 3.0f, -4.0f);

@@ -118,25 +118,11 @@ public class FlowTests : FlowHarness
 	}
 
 	[Fact]
-	public void SecondTargetViewAndTargetsThatReactOnHitAreResetOnANewSession()
+	public void SecondTargetViewAndTargetsThatReactOnHitAreResetWhenThePlayerQuits()
 	{
-		GameObject view = null;
-		Engine.Levels["level_1"] = delegate
-		{
-			Scenes.BuildLevel("level_1");
-			Target first = GameObject.Find("target_1").GetComponent<Target>();
-			first.destroyTarget = true;
-			view = first.cameraTransformOnHit = Scenes.Make("SecondView");
-			view.transform.position = new Vector3(2.0f, 3.0f, 10.0f);
-			GameObject.Find("target_2").GetComponent<Target>().detachFromParent = true;
-			Target third = GameObject.Find("target_3").GetComponent<Target>();
-			third.arrowOnHit = Target.ArrowOnHit.rebounce;
-			third.animObjectOnHit = Scenes.Make("Flag", third.gameObject);
-			Animation flag = third.animObjectOnHit.AddComponent<Animation>();
-			flag.playAutomatically = false;
-			Scenes.AddClips(flag, 1.0f, "wave");
-		};
-		Run("click btPlaySP", "wait 3", "click btPlayTutorial");
+		RestartWithProgress(1);
+		Run("click btContinueSP", "wait 3", "key Space");
+		GameObject view = GameObject.Find("SecondView");
 		Transform body1 = GameObject.Find("target_1").transform.FindChild("body");
 		Transform body2 = GameObject.Find("target_2").transform.FindChild("body");
 		Animation wave = GameObject.Find("Flag").GetComponent<Animation>();
@@ -157,7 +143,7 @@ public class FlowTests : FlowHarness
 		Assert.True(Find<ArrowsManager>("Root").Rebounded);
 		Assert.True(wave.IsPlaying("wave"));
 
-		Run("click btQuit", "click btYes", "click btPlaySP", "wait 0.5");
+		Run("click btQuit", "click btYes");
 		Assert.True(body1.gameObject.active);
 		Assert.Equal("target_2", body2.parent.name);
 		Assert.Equal(new Vector3(4.0f, 1.6f, 15.0f), body2.position);
