@@ -19,6 +19,7 @@ public abstract class Harness
 		System.Environment.SetEnvironmentVariable("PREFS_FILE", prefs);
 		TimeManager.Instance.MasterSource.Resume();
 		UnityEngine.Random.seed = 1;
+		Application.systemLanguage = SystemLanguage.English;
 		Engine.Print = printed.Add;
 		Program.Boot();
 	}
