@@ -1,6 +1,7 @@
 // The host's part: sets up the stand-ins, builds the boot scene, then reads commands from standard
 // input, runs frames and prints what happened (log lines, sounds, page calls) and the screen.
 using System;
+using System.Globalization;
 using UnityEngine;
 using pumpkin.swf;
 
@@ -53,13 +54,13 @@ public static class Program
 				Engine.Frame();
 				break;
 			case "mouse":
-				Input.SetMousePosition(float.Parse(words[1]), float.Parse(words[2]));
+				Input.SetMousePosition(Number(words[1]), Number(words[2]));
 				Engine.Frame();
 				break;
 			case "press": Input.SetMouseButton(0, true); Engine.Frame(); break;
 			case "release": Input.SetMouseButton(0, false); Engine.Frame(); break;
 			case "key": Input.PressKey(Key(words[1])); Engine.Frame(); break;
-			case "wait": Engine.Wait(float.Parse(words[1])); break;
+			case "wait": Engine.Wait(Number(words[1])); break;
 			case "send":
 				GameObject target = GameObject.Find(words[1]);
 				if(target == null)
@@ -86,6 +87,11 @@ public static class Program
 		if(name.Length == 1 && char.IsDigit(name[0]))
 			return (KeyCode)Enum.Parse(typeof(KeyCode), "Alpha" + name);
 		return (KeyCode)Enum.Parse(typeof(KeyCode), name, true);
+	}
+
+	static float Number(string word)
+	{
+		return float.Parse(word, CultureInfo.InvariantCulture);
 	}
 
 	static object Argument(string word)

@@ -18,6 +18,7 @@ public abstract class Harness
 		File.Delete(prefs);
 		System.Environment.SetEnvironmentVariable("PREFS_FILE", prefs);
 		TimeManager.Instance.MasterSource.Resume();
+		System.Globalization.CultureInfo.CurrentCulture = System.Globalization.CultureInfo.InvariantCulture;
 		UnityEngine.Random.seed = 1;
 		Application.systemLanguage = SystemLanguage.English;
 		Engine.Print = printed.Add;
