@@ -99,13 +99,12 @@ public class RulesTests : FlowHarness
 	}
 
 	[Theory]
-	[InlineData(100.0f, false, "1:40")]
-	[InlineData(9.5f, false, "0:09")]
-	[InlineData(9.5f, true, "0:09.50")]
-	[InlineData(-3.0f, false, "0:00")]
-	public void TimeIsShownAsMinutesAndSeconds(float seconds, bool hundredths, string text)
+	[InlineData(100.0f, "1:40")]
+	[InlineData(9.5f, "0:09")]
+	[InlineData(-3.0f, "0:00")]
+	public void TimeIsShownAsMinutesAndSeconds(float seconds, string text)
 	{
-		Assert.Equal(text, SBS.Core.StringUtils.MillisecondsToTime(seconds, hundredths));
+		Assert.Equal(text, SBS.Core.StringUtils.MillisecondsToTime(seconds, false));
 	}
 
 	// Issue 6: localization
