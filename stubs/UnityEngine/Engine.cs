@@ -309,11 +309,6 @@ namespace UnityEngine
 			keysNext.Add(key);
 		}
 
-		public static bool GetMouseButton(int button)
-		{
-			return held[button];
-		}
-
 		public static bool GetMouseButtonDown(int button)
 		{
 			return down.Contains(button);
@@ -535,11 +530,6 @@ namespace UnityEngine
 		public static void Log(object message)
 		{
 			Engine.Print(message == null ? "Null" : message.ToString());
-		}
-
-		public static void LogWarning(object message)
-		{
-			Engine.Print("warning: " + message);
 		}
 
 		public static void LogError(object message)
