@@ -12,20 +12,6 @@ public abstract class FlowHarness : Harness
 	{
 		Run("mouse " + x + " 300", "press", "wait 1.2", "release", "wait " + after);
 	}
-
-	// Saves progress at the given step of LevelNames, then restarts the program.
-	protected void RestartWithProgress(int level, int accuracy = 0)
-	{
-		BM3_Interface.PlayerPersistentData data = Ui.PlayerData;
-		for(int i = 0; i < level; i++)
-		{
-			data.SetCurrentLevelAccuracy(i, accuracy);
-			data.NextLevel();
-		}
-		data.SetTotalScore(50000);
-		data.Save();
-		Program.Boot();
-	}
 }
 
 public class FlowTests : FlowHarness
@@ -33,7 +19,7 @@ public class FlowTests : FlowHarness
 	[Fact]
 	public void FinalPageAfterTheLastLevelShowsAverageAccuracyAndResetsProgress()
 	{
-		RestartWithProgress(15, 80);
+		Restart(15, 50000, 0, 80);
 		Run("click btContinueSP", "wait 3", "key Space");
 		Assert.Equal("level_10", Application.loadedLevelName);
 		Shoot(400);
@@ -55,7 +41,7 @@ public class FlowTests : FlowHarness
 	[Fact]
 	public void ContinueAfterARestartOpensTheSavedLevelWithTheSavedTotal()
 	{
-		RestartWithProgress(1);
+		Restart(1, 50000);
 		Run("click btContinueSP", "wait 3", "key Space");
 		Assert.Equal("level_2", Application.loadedLevelName);
 		Assert.Contains("tfScore: \"50000\"", Screen);
@@ -120,7 +106,7 @@ public class FlowTests : FlowHarness
 	[Fact]
 	public void SecondTargetViewAndTargetsThatReactOnHitAreResetWhenThePlayerQuits()
 	{
-		RestartWithProgress(1);
+		Restart(1, 50000);
 		Run("click btContinueSP", "wait 3", "key Space");
 		GameObject view = GameObject.Find("SecondView");
 		Transform body1 = GameObject.Find("target_1").transform.FindChild("body");

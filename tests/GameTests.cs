@@ -18,16 +18,6 @@ public class GameTests : Harness
 		get { return Find<BM3_CameraManager>("MainCamera").CamState; }
 	}
 
-	// A restart of the program with this saved progress.
-	protected void Restart(int level, int total = 0, int best = 0)
-	{
-		PlayerPrefs.SetInt("cl", level);
-		PlayerPrefs.SetInt("ts", total);
-		PlayerPrefs.SetInt("bs", best);
-		PlayerPrefs.Save();
-		Program.Boot();
-	}
-
 	// Opens the level at that progress index from the start page (Play or Continue).
 	protected void Open(int level)
 	{

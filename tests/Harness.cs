@@ -31,6 +31,19 @@ public abstract class Harness
 			Program.Execute(command);
 	}
 
+	// A restart of the program with this saved progress (step in LevelNames, total, best, and
+	// the accuracy of each level played).
+	protected void Restart(int level, int total = 0, int best = 0, int accuracy = 0)
+	{
+		PlayerPrefs.SetInt("cl", level);
+		PlayerPrefs.SetInt("ts", total);
+		PlayerPrefs.SetInt("bs", best);
+		for(int i = 0; i < level; i++)
+			PlayerPrefs.SetInt("ac" + i, accuracy);
+		PlayerPrefs.Save();
+		Program.Boot();
+	}
+
 	protected string Screen
 	{
 		get { return Program.ScreenText(); }

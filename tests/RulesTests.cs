@@ -86,7 +86,7 @@ public class RulesTests : FlowHarness
 	[Fact]
 	public void ContinueLoadsTheNextLevelInPlayOrderWithTheSameManagers()
 	{
-		RestartWithProgress(3);
+		Restart(3, 50000);
 		GameObject managers = GameObject.Find("Managers");
 		Run("click btContinueSP", "wait 3");
 		Assert.Equal("level_4", Application.loadedLevelName);
