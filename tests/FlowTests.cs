@@ -104,7 +104,7 @@ public class FlowTests : FlowHarness
 	}
 
 	[Fact]
-	public void SecondTargetViewAndTargetsThatReactOnHitAreResetWhenThePlayerQuits()
+	public void SecondTargetViewAndTargetsThatReactOnHitAreResetWhenTheLevelEnds()
 	{
 		Restart(1, 50000);
 		Run("click btContinueSP", "wait 3", "key Space");
@@ -129,7 +129,8 @@ public class FlowTests : FlowHarness
 		Assert.True(Find<ArrowsManager>("Root").Rebounded);
 		Assert.True(wave.IsPlaying("wave"));
 
-		Run("click btQuit", "click btYes");
+		Run("wait 8");
+		Assert.Contains("Level 2 completed!", Screen);
 		Assert.True(body1.gameObject.active);
 		Assert.Equal("target_2", body2.parent.name);
 		Assert.Equal(new Vector3(4.0f, 1.6f, 15.0f), body2.position);

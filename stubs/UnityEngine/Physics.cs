@@ -193,7 +193,10 @@ namespace UnityEngine
 			float distance = d.magnitude;
 			if(distance > explosionRadius)
 				return;
-			Vector3 direction = distance > 1e-5f ? d / distance : Vector3.up;
+			// The push goes along the line from the centre to the body: at the centre there is none.
+			if(distance < 1e-5f)
+				return;
+			Vector3 direction = d / distance;
 			AddForce(direction * explosionForce * (1.0f - distance / explosionRadius), ForceMode.Force);
 		}
 
