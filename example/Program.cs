@@ -49,7 +49,8 @@ public static class Program
 			case "quit": return false;
 			case "screen": lastScreen = ""; break;
 			case "click":
-				if(!MovieClipOverlayCameraBehaviour.instance.stage.Click(words[1]))
+				// No interface yet (on the portal it starts after the page's PageReady): no button either.
+				if(MovieClipOverlayCameraBehaviour.instance == null || !MovieClipOverlayCameraBehaviour.instance.stage.Click(words[1]))
 					Engine.Print("no visible button " + words[1]);
 				Engine.Frame();
 				break;

@@ -169,6 +169,8 @@ public class FlowTests : FlowHarness
 	public void OnThePortalTheGameWaitsForThePageAndItsAnswers()
 	{
 		System.Environment.SetEnvironmentVariable("PAGE_URL", "http://www.norronor.com/games/bow");
+		// As in a new process: no interface has named its camera yet.
+		pumpkin.swf.MovieClipOverlayCameraBehaviour.overlayCameraName = "";
 		try
 		{
 			Program.Boot();
@@ -177,8 +179,9 @@ public class FlowTests : FlowHarness
 		{
 			System.Environment.SetEnvironmentVariable("PAGE_URL", null);
 		}
-		Run("wait 1");
+		Run("wait 1", "click btPlaySP");
 		Assert.Equal("", Screen);
+		Assert.True(Printed("no visible button btPlaySP"));
 		Run("send Managers PageReady");
 		Run("click btPlaySP", "wait 3", "click btPlayTutorial", "key 6", "wait 1");
 		Assert.True(Printed("page: saveHighscore(0)"));
