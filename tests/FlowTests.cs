@@ -10,7 +10,8 @@ public abstract class FlowHarness : Harness
 
 	protected void Shoot(int x, float after = 3.0f)
 	{
-		Run("mouse " + x + " 300", "press", "wait 1.2", "release", "wait " + after);
+		Shoot(x, 300, 0.44f);
+		Run("wait " + after);
 	}
 }
 

@@ -30,12 +30,6 @@ public class GameTests : Harness
 		Run("click btPlaySP", "wait 1", "click btPlayTutorial", "wait 0.3");
 	}
 
-	// Aims at (x, y), draws (full after 0.7 s), holds `hold` s more, lets go.
-	protected void Shoot(int x, int y, float hold = 0.2f)
-	{
-		Run("mouse " + x + " " + y, "press", "wait " + (0.76f + hold), "release");
-	}
-
 	// Lets the game run frame by frame; returns every screen seen (flyers last a frame here).
 	protected string Watch(float seconds)
 	{

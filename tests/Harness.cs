@@ -31,6 +31,12 @@ public abstract class Harness
 			Program.Execute(command);
 	}
 
+	// Aims at (x, y), draws (full after 0.7 s), holds `hold` s more, lets go.
+	protected void Shoot(int x, int y, float hold = 0.2f)
+	{
+		Run("mouse " + x + " " + y, "press", "wait " + (0.76f + hold), "release");
+	}
+
 	// A restart of the program with this saved progress (step in LevelNames, total, best, and
 	// the accuracy of each level played).
 	protected void Restart(int level, int total = 0, int best = 0, int accuracy = 0)
