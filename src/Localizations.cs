@@ -25,11 +25,12 @@ public class Localizations
 	// language code -> key -> text
 	private Dictionary<string, Dictionary<string, string>> texts;
 
+	// SystemLanguage names as the engine spells them ("Hugarian" too) -> language code
 	private static Dictionary<string, string> languageCodes = new Dictionary<string, string>()
 	{
 		{ "English", "en" }, { "Italian", "it" }, { "French", "fr" }, { "German", "de" }, { "Spanish", "es" },
 		{ "Portuguese", "pt" }, { "Dutch", "nl" }, { "Swedish", "sv" }, { "Norwegian", "no" }, { "Danish", "da" },
-		{ "Finnish", "fi" }, { "Polish", "pl" }, { "Czech", "cs" }, { "Slovak", "sk" }, { "Hungarian", "hu" },
+		{ "Finnish", "fi" }, { "Polish", "pl" }, { "Czech", "cs" }, { "Slovak", "sk" }, { "Hugarian", "hu" },
 		{ "Romanian", "ro" }, { "Greek", "el" }, { "Turkish", "tr" }, { "Russian", "ru" }, { "Ukrainian", "uk" },
 		{ "Japanese", "ja" }, { "Korean", "ko" }, { "Chinese", "zh" }, { "Arabic", "ar" }, { "Hebrew", "he" }
 	};
