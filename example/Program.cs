@@ -50,7 +50,8 @@ public static class Program
 			case "screen": lastScreen = ""; break;
 			case "click":
 				// No interface yet (on the portal it starts after the page's PageReady): no button either.
-				if(MovieClipOverlayCameraBehaviour.instance == null || !MovieClipOverlayCameraBehaviour.instance.stage.Click(words[1]))
+				MovieClipOverlayCameraBehaviour ui = MovieClipOverlayCameraBehaviour.instance;
+				if(ui == null || !ui.stage.Click(words[1]))
 					Engine.Print("no visible button " + words[1]);
 				Engine.Frame();
 				break;
