@@ -158,7 +158,7 @@ public static class Scenes
 			flag.playAutomatically = false;
 			AddClips(flag, 1.0f, "wave");
 			// Ground close below target_3, so the rebounded arrow lands while its close-up is on.
-			Box("TerrainMound", null, new Vector3(-4.0f, 0.5f, 13.5f), new Vector3(2.0f, 1.0f, 3.0f));
+			Box("TerrainMound", null, new Vector3(-4.0f, 0.5f, 13.5f), new Vector3(6.0f, 1.0f, 3.0f));
 		}
 		// The last level's end camera (BM3_CameraStates.OnHappyCameraEnter looks it up by name).
 		if(levelName == "level_10")
