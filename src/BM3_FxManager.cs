@@ -33,7 +33,7 @@ public class BM3_FxManager : MonoBehaviour {
 	public GameObject petalFlow;
 
 	/// <summary>
-	/// Maps an effect type to its prefab. PetalFlow and any unknown value fall back to grassFx,
+	/// Maps an effect type to its prefab. Any unknown value falls back to grassFx,
 	/// while None gives null.
 	/// </summary>
 	public GameObject GetEffect(FxType type)
@@ -49,6 +49,7 @@ public class BM3_FxManager : MonoBehaviour {
 		case FxType.BrownPuff:		prefab = brownPuff; 	break;
 		case FxType.WaterBig:			prefab = waterBigFx; 	break;
 		case FxType.WaterDrops:		prefab = waterDrops;	break;
+		case FxType.PetalFlow:		prefab = petalFlow;	break;
 		case FxType.None: 			prefab = null; 	break;
 		default:					prefab = grassFx; 	break;
 		}

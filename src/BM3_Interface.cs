@@ -593,10 +593,9 @@ public class BM3_Interface : FiniteStateMachine
 		localizationUtils.AddTranslationButton(btPlaySP, "{sp_play}", LocalizedButton.ButtonType.small, LocalizedButton.Alignment.center, true);
         localizationUtils.AddTranslationButton(btContinueSP, "{sp_continue}", LocalizedButton.ButtonType.small, LocalizedButton.Alignment.center, true);
         // Continue is offered only when progress exists. It is hidden again after the closing
-        // page, or when a reward page left the progress index at the end of the play order.
+        // page, or when the progress index is at the end of the play order.
         btContinueSP.visible = playerData.GetCurrentLevel() >= 1;
-        // && binds tighter than ||, so the level check applies only to RewardPage.
-        if(PrevState == FinalRewardPage || PrevState == RewardPage && playerData.GetCurrentLevel() == LevelNames.Length)
+        if(PrevState == FinalRewardPage || playerData.GetCurrentLevel() == LevelNames.Length)
         {
             btContinueSP.visible = false;
         }
@@ -1662,7 +1661,7 @@ public class BM3_Interface : FiniteStateMachine
     	btHelpMenu = mcOffgameHelp.getChildByName<MovieClip>("btMenu");
     	btHelpHelp = mcOffgameHelp.getChildByName<MovieClip>("btHelp");
    		
-    	SetupButton(btHelpMenu);
+    	SetupOffgameButton(btHelpMenu);
     	SetupButton(btHelpSoundOff);
     	SetupButton(btHelpSoundOn);
     	btHelpSoundOn.visible = SoundsManager.Instance.SoundsActive;

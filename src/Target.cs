@@ -104,6 +104,8 @@ public class Target : MonoBehaviour
 
 			if(cameraTransformOnHit != null)
 				cameraManager.SendMessage("OnChangeTargetCamera", cameraTransformOnHit.transform);
+
+			activeTarget = false;
 		}
 		else // destroyTarget == false && detachFromParent == false
 		{

@@ -28,13 +28,13 @@ public class TargetsManager : MonoBehaviour
 	void OnRegisterTarget(Target target)
 	{
 		// targetsCount adds targetsNum for each registered target. A target with targetsNum 0 is
-		// listed only when forceRegister is set. When both apply, it is added twice.
+		// listed only when forceRegister is set. When both apply, it is listed once.
 		if(target.targetsNum > 0)
 		{
 			targetsList.Add(target);
 			targetsCount += target.targetsNum;
 		}
-		if(target.forceRegister == true)
+		else if(target.forceRegister == true)
 		{
 			targetsList.Add(target);
 		}
@@ -81,6 +81,7 @@ public class TargetsManager : MonoBehaviour
 			data.detachedTarget.localPosition = data._localPosition;
 			data.detachedTarget.localRotation = data._localRotation;
 		}
+		detachedList.Clear();
 	}
 	
 	void OnInitSession()

@@ -76,6 +76,8 @@ public class Wheel : MonoBehaviour
 	// Clear all states
 	void OnReset()
 	{
+		animStartTime = -1.0f;
+		animation.Stop();
 		wheelSource.Stop();
 	}
 }

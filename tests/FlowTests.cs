@@ -42,6 +42,9 @@ public class FlowTests : FlowHarness
 	[Fact]
 	public void ContinueAfterARestartOpensTheSavedLevelWithTheSavedTotal()
 	{
+		// Progress saved at the last level's reward page leaves nothing to continue.
+		Restart(16, 50000);
+		Assert.DoesNotContain("btContinueSP", Screen);
 		Restart(1, 50000);
 		Run("click btContinueSP", "wait 3", "key Space");
 		Assert.Equal("level_2", Application.loadedLevelName);
@@ -125,6 +128,9 @@ public class FlowTests : FlowHarness
 		Shoot(551);
 		Assert.Null(body2.parent);
 		Assert.True(body2.position.y < 1.0f);
+		// A second hit on the fallen piece before the reset does not detach it again.
+		RaycastHit hit = Physics.RaycastAll(new Ray(body2.position - Vector3.forward, Vector3.forward), 2.0f)[0];
+		GameObject.Find("target_2").SendMessage("OnHit", hit);
 
 		Shoot(249, 0.6f);
 		Assert.True(Find<ArrowsManager>("Root").Rebounded);

@@ -185,6 +185,17 @@ public class GameTests : Harness
 			Assert.Contains(flyer, seen);
 	}
 
+	[Fact]
+	public void ATargetThatCountsAndIsAlsoForcedToRegisterIsListedOnce()
+	{
+		Play();
+		Target extra = Scenes.AddTarget("target_4", new Vector3(8.0f, 1.6f, 15.0f));
+		extra.forceRegister = true;
+		Run("wait 0.1");
+		TargetsManager targets = GameObject.FindGameObjectWithTag("TargetsManager").GetComponent<TargetsManager>();
+		Assert.Single(targets.targetsList, target => target == extra);
+	}
+
 	[Theory]
 	[InlineData(0.2f, 500)]
 	[InlineData(0.6f, 200)]

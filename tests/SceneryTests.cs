@@ -212,7 +212,12 @@ public class SceneryTests : Harness
 		Send("OnReset", wheel, lantern);
 		Engine.Frame();
 		Near(V(0, 1, 0), lantern.transform.position);
-		Assert.False(source.isPlaying);
+		Assert.False(source.isPlaying || anim.isPlaying);
+		// A reset within the second after a trigger hit cancels the start.
+		Send("OnTriggerHit", wheel);
+		Send("OnReset", wheel);
+		Engine.Wait(1.2f);
+		Assert.False(source.isPlaying || anim.isPlaying);
 	}
 
 	[Fact]
@@ -297,7 +302,7 @@ public class SceneryTests : Harness
 			body.useGravity = false;
 			body.velocity = V(0, -2, 0);
 		}
-		Script<BM3_FxManager>(effects, s => { s.grassFx = Scenes.Prefab("fxGrass"); s.waterBigFx = Scenes.Prefab("fxWaterBig"); });
+		Script<BM3_FxManager>(effects, s => { s.grassFx = Scenes.Prefab("fxGrass"); s.waterBigFx = Scenes.Prefab("fxWaterBig"); s.petalFlow = Scenes.Prefab("fxPetalFlow"); });
 		Script<WaterSplashEffects>(splashSound, s => { s.waterFxAudioClip = Scenes.Sound("water_splash"); s.objectGroundedFxAudioClip = Scenes.Sound("ground_hit"); });
 		Script<WaterManager>(water, s => { });
 		Engine.Wait(1.5f);
@@ -306,6 +311,8 @@ public class SceneryTests : Harness
 		Assert.InRange(splashSound.transform.position.y, 0.56f, 0.6f);
 		effects.SendMessage("PlayFx", new BM3_FxManager.FxParams(BM3_FxManager.FxType.Grass, V(4, 0, 4)));
 		Near(V(4, 0, 4), GameObject.Find("fxGrass(Clone)").transform.position);
+		effects.SendMessage("PlayFx", new BM3_FxManager.FxParams(BM3_FxManager.FxType.PetalFlow, V(6, 0, 6)));
+		Near(V(6, 0, 6), GameObject.Find("fxPetalFlow(Clone)").transform.position);
 		splashSound.SendMessage("PlayGroundSoundEffect", V(1, 0, 1));
 		Assert.Single(Sounds("ground_hit"));
 		Engine.Wait(3);
