@@ -34,7 +34,7 @@ public class ArrowGraphics : MonoBehaviour {
 	private void OnReset() {
 		arrowGfxState = ArrowGfxStates.free;
 		gfxMdl.transform.localPosition = Vector3.zero;
-		gfxMdl.transform.localRotation = new Quaternion(0, 0, 0, 0);
+		gfxMdl.transform.localRotation = Quaternion.identity;
 		gfxMdl.SetActiveRecursively(false);
 	}
 
@@ -54,7 +54,7 @@ public class ArrowGraphics : MonoBehaviour {
 	private void ActivateArrow(GameObject _realArrow) {
 		arrowGfxState = ArrowGfxStates.used;
 		gfxMdl.transform.localPosition = Vector3.zero;
-		gfxMdl.transform.localRotation = new Quaternion(0, 0, 0, 0);
+		gfxMdl.transform.localRotation = Quaternion.identity;
 		// Detached here; ArrowsManager reparents it to the shooting arrow right after this
 		// message.
 		transform.parent = null;

@@ -128,9 +128,9 @@ public class ArrowPhysics : MonoBehaviour {
 	    // totFrameToAppyForce+1 frames. With shootPower 35 that is a 3.5 impulse.
 	    rigidbody.AddForce(force * 0.1f, ForceMode.Impulse);
 	    shotStep = true;
-		// Dividing by the force-phase duration makes the summed force equal 90% of the shot, e.g.
-		// 31.5 / (0.02 * 15) = 105 per frame at a 0.02 s step.
-		shootForce = force * 0.9f / (Time.fixedDeltaTime * totFrameToAppyForce);
+		// Dividing by the force-phase duration (16 frames) makes the summed force equal 90% of the
+		// shot, e.g. 31.5 / (0.02 * 16) = 98.4 per frame at a 0.02 s step.
+		shootForce = force * 0.9f / (Time.fixedDeltaTime * (totFrameToAppyForce + 1));
 		currentFrameForce = 0;
 		lastPredictedHit = null;
 		rebounded = false;

@@ -45,7 +45,7 @@ public class ArrowsManager : MonoBehaviour {
 			}
 		}
 		// Find the oldest arrow
-		float oldestTime = 10000.0f;
+		float oldestTime = float.MaxValue;
 		// If nothing is free, the arrow with the lowest PlantTime is reused; the list must not be
 		// empty.
 		ArrowGraphics oldestArrowGfx = arrowGraphicsList[0];
@@ -74,13 +74,13 @@ public class ArrowsManager : MonoBehaviour {
 		}
 		currentArrowGfx.transform.parent = arrow.transform;
 		currentArrowGfx.transform.localPosition = new Vector3(0, 0, 0);
-		currentArrowGfx.transform.localRotation = new Quaternion(0, 0, 0, 0);
+		currentArrowGfx.transform.localRotation = Quaternion.identity;
 
 		// Two trails alternate so the last shot's trail can finish while the new one is attached.
 		currentTrail = trails[currentTrailIdx];
 		currentTrail.transform.parent = currentArrowGfx.transform;
 		currentTrail.transform.localPosition = new Vector3(0.0f, 0.0f, -0.3f);
-		currentTrail.transform.localRotation = new Quaternion(0, 0, 0, 0);
+		currentTrail.transform.localRotation = Quaternion.identity;
 		// Kept off until OnShoot so no trail is drawn while aiming.
 		currentTrail.active = false;
 		currentTrailIdx++;

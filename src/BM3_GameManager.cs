@@ -288,6 +288,8 @@ public class BM3_GameManager : MonoBehaviour
 							
 					interfaces.CreateTextFlyier(arrowTargetScore.ToString(), 240);
 
+					AddWhiteExplosion(hit);
+
 					if(lastTarget.notifyRedWhiteHit == true)
 						LevelRoot.Instance.BroadcastMessage("OnWhiteHit");
 				}
