@@ -192,7 +192,7 @@ public class GameTests : Harness
 		Target extra = Scenes.AddTarget("target_4", new Vector3(8.0f, 1.6f, 15.0f));
 		extra.forceRegister = true;
 		Run("wait 0.1");
-		TargetsManager targets = GameObject.FindGameObjectWithTag("TargetsManager").GetComponent<TargetsManager>();
+		TargetsManager targets = Find<TargetsManager>("TargetsManager");
 		Assert.Single(targets.targetsList, target => target == extra);
 	}
 
